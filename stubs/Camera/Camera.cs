@@ -57,7 +57,14 @@ namespace CameraStub
                 {
                     return; // stopped
                 }
-                Answer(context);
+                try
+                {
+                    Answer(context);
+                }
+                catch (Exception)
+                {
+                    // The client went away before the answer was written.
+                }
             }
         }
 
