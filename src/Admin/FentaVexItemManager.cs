@@ -208,10 +208,8 @@ namespace FentaVex.Admin
         {
             if (_userControl != null && CurrentItem != null)
             {
-                // The stored copy is deleted first, then CurrentItem is rebuilt and saved again
-                // below. If FillContent throws after this delete, nothing is left in
-                // configuration.
-                Configuration.Instance.DeleteItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
+                // CurrentItem is rebuilt first, then the stored copy is deleted and saved again
+                // below. If FillContent throws, the stored copy is left as it was.
                 List<Item> l = _userControl.FillContent(CurrentItem);
                 if (l.Count > 0)
                 {
@@ -228,7 +226,7 @@ namespace FentaVex.Admin
                     {
                         // Each list entry must carry Address, UserName and Password properties. A
                         // missing one makes the indexer throw KeyNotFoundException partway
-                        // through, after the delete above.
+                        // through, before the delete below.
                         CurrentItem.Properties.Add("IPCAddress_" + i.ToString(), l[i].Properties["Address"]);
                         CurrentItem.Properties.Add("IPCUserName_" + i.ToString(), l[i].Properties["UserName"]);
                         CurrentItem.Properties.Add("IPCPassword_" + i.ToString(), l[i].Properties["Password"]);
@@ -243,7 +241,8 @@ namespace FentaVex.Admin
                     CurrentItem.Properties.Clear();
                     CurrentItem.Properties.Add("IPCNum", "0");
                 }
-                // Saving re-creates the entry that was deleted at the start of this method.
+                // The stored entry is replaced: deleted, then saved again from CurrentItem.
+                Configuration.Instance.DeleteItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
                 Configuration.Instance.SaveItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
 
             }
@@ -269,7 +268,7 @@ namespace FentaVex.Admin
         }
 
         /// <summary>
-        /// Same delete, rebuild and save sequence as FillUserControl, but fed from UpdateItem. The
+        /// Same rebuild, delete and save sequence as FillUserControl, but fed from UpdateItem. The
         /// property layout must stay identical in both places, or saved and loaded data will
         /// disagree.
         /// </summary>
@@ -279,7 +278,6 @@ namespace FentaVex.Admin
             {
                 if (_userControl != null)
                 {                    
-                    Configuration.Instance.DeleteItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
                     List<Item> l = _userControl.UpdateItem(CurrentItem);
                     if (l.Count > 0)
                     {
@@ -301,6 +299,7 @@ namespace FentaVex.Admin
                         CurrentItem.Properties.Clear();
                         CurrentItem.Properties.Add("IPCNum", "0");
                     }
+                    Configuration.Instance.DeleteItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
                     Configuration.Instance.SaveItemConfiguration(FentaVexDefinition.FentaVexPluginId, CurrentItem);
                 }
             }

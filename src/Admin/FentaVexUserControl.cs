@@ -44,7 +44,8 @@ namespace FentaVex.Admin
         internal List<Item> FillContent(Item item)
         {
             textBox1.Text = "Camera Name";
-            pictureBox1.Controls.Clear();
+            while (pictureBox1.Controls.Count > 0)
+                pictureBox1.Controls[0].Dispose();
             RichTextBox tip = new RichTextBox();
             tip.Font = new Font("宋体", 15F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(134)));
             tip.Text = "Please select a camera from Camera List to do configuration.";
@@ -97,12 +98,14 @@ namespace FentaVex.Admin
         internal void ResetUserControl()
         {
             textBox1.Text = "";
-            pictureBox1.Controls.Clear();
+            while (pictureBox1.Controls.Count > 0)
+                pictureBox1.Controls[0].Dispose();
         }
         internal void Close()
         {
             textBox1.Text = "";
-            pictureBox1.Controls.Clear();
+            while (pictureBox1.Controls.Count > 0)
+                pictureBox1.Controls[0].Dispose();
         }
 
         private void treeView1_AfterSelect_1(object sender, TreeViewEventArgs e)
@@ -139,8 +142,9 @@ namespace FentaVex.Admin
         }
         private void IPCWeb(String IP)
         {
-            // Removing the previous page keeps a single browser in the panel at a time.
-            pictureBox1.Controls.Clear();
+            // Disposing the previous page keeps a single browser in the panel at a time.
+            while (pictureBox1.Controls.Count > 0)
+                pictureBox1.Controls[0].Dispose();
             ChromiumWebBrowser webBrower = new ChromiumWebBrowser(IP);
             pictureBox1.Controls.Add(webBrower);
             webBrower.Dock = DockStyle.Fill;

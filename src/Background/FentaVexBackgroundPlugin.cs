@@ -22,6 +22,8 @@ namespace FentaVex.Background
     {
         private bool _stop = false;
         private Thread _thread = null;
+        // Per camera FQID, the alarm bits that got a start event and were still set at the last poll.
+        private Dictionary<string, long> _started = new Dictionary<string, long>();
 
         public override Guid Id
         {
@@ -214,7 +216,7 @@ namespace FentaVex.Background
                 {
                     EnvironmentManager.Instance.Log(false, "FentaVex background thread", "Connection lost to camera... IP = " + VCAPlugin.Properties["IPCAddress_" + i], null);
                     // A failed poll counts as "no alarms" (0). In the second poll this makes every
-                    // alarm started in this pass send a stop event.
+                    // alarm flagged in this pass send a stop event.
                     AlarmN[i] = 0;
                 }
                 else
@@ -235,8 +237,8 @@ namespace FentaVex.Background
                     }
                     // Only the characters 0-9 and lowercase a-f are kept, so "alarmstatus=0x1A00"
                     // with a lowercase x keeps "01a00" and parses as 0x1a00 = 6656. If nothing
-                    // survives the filter, the string is empty and Convert.ToInt64 throws.
-                    AlarmN[i] = Convert.ToInt64(getVCAStatus, 16);
+                    // survives the filter, the status counts as no alarms (0).
+                    AlarmN[i] = getVCAStatus == "" ? 0 : Convert.ToInt64(getVCAStatus, 16);
                 }
             }
             
@@ -249,10 +251,12 @@ namespace FentaVex.Background
                 // VCA_Flag stays 0.
                 if(AllCameraFQIDList.Contains(IPCFQID[i]) == true)   // Camera List 에 있으면 실행
                 {
-                    // The returned bit mask records which alarms got a start event in this pass.
-                    // VCAStop sends a stop event only for bits set here, so each stop in a pass is
-                    // paired with a start from the same pass.
-                    VCA_Flag[i]=VCAStart(AlarmN[i], VCAPlugin, IPCFQID[i]);
+                    // Only bits not started in an earlier pass get a start event. The flag mask
+                    // records those and the earlier ones, and VCAStop sends a stop event only for
+                    // bits set here, so each stop is paired with one start.
+                    long started;
+                    _started.TryGetValue(IPCFQID[i], out started);
+                    VCA_Flag[i]=VCAStart(AlarmN[i] & ~started, VCAPlugin, IPCFQID[i]) | started >> 11;
                 }
             }
 
@@ -284,12 +288,13 @@ namespace FentaVex.Background
                             getVCAStatus += ch;
                         }
                     }
-                    AlarmN[i] = Convert.ToInt64(getVCAStatus, 16);
+                    AlarmN[i] = getVCAStatus == "" ? 0 : Convert.ToInt64(getVCAStatus, 16);
                 }
                 if (AllCameraFQIDList.Contains(IPCFQID[i]) == true)   // Camera List 에 있으면 실행
                 {
                     // VCA를 검사하여 경보가 중지한 것을 전송한다.
                     VCAStop(AlarmN[i], VCAPlugin, IPCFQID[i], VCA_Flag[i]);
+                    _started[IPCFQID[i]] = AlarmN[i] & VCA_Flag[i] << 11;
                 }
             }
         }

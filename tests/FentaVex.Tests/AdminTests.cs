@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CameraStub;
@@ -36,6 +38,7 @@ namespace FentaVex.Tests
                 TreeView tree = Find<TreeView>(page);
                 Assert.Equal(new[] { "First", "Second" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Text));
                 AssertStored(manager, "First", "Second");
+                AssertUnreadableSiteKeepsStored(() => manager.FillUserControl(manager.CurrentItem), manager, "First", "Second");
 
                 firstCamera.Stop();
                 secondCamera.Stop();
@@ -62,11 +65,12 @@ namespace FentaVex.Tests
                 secondCamera.Stop();
                 Assert.True(manager.ValidateAndSaveUserControl());
                 AssertStored(manager, "First");
+                AssertUnreadableSiteKeepsStored(() => manager.ValidateAndSaveUserControl(), manager, "First");
             }
         }
 
         [Fact]
-        public void Selecting_a_camera_shows_its_name_and_its_web_page()
+        public void Selecting_a_camera_shows_its_name_and_its_web_page_in_place_of_the_last()
         {
             using (TestSite site = new TestSite())
             {
@@ -80,11 +84,14 @@ namespace FentaVex.Tests
 
                 TreeView tree = Find<TreeView>(page);
                 page.CreateControl();
+                tree.SelectedNode = tree.Nodes[0];
+                Control firstPage = Find<PictureBox>(page).Controls[0];
                 tree.SelectedNode = tree.Nodes[1];
 
                 Assert.Equal("Second", Find<TextBox>(page).Text);
                 ChromiumWebBrowser browser = Assert.IsType<ChromiumWebBrowser>(Assert.Single(Find<PictureBox>(page).Controls.Cast<Control>()));
                 Assert.Equal(second, browser.Address);
+                Assert.True(firstPage.IsDisposed);
             }
         }
 
@@ -105,6 +112,19 @@ namespace FentaVex.Tests
                 expected.Add("IPCFQID_" + i, camera.FQID.ToXmlNode().OuterXml);
             }
             Assert.Equal(expected.OrderBy(p => p.Key), stored.OrderBy(p => p.Key));
+        }
+
+        /// <summary>
+        /// While the site can't be read, as when the VMS's configuration is out of reach, the call
+        /// fails and the stored list stays as it was.
+        /// </summary>
+        private static void AssertUnreadableSiteKeepsStored(Action call, ItemManager manager, params string[] cameras)
+        {
+            string site = Configuration.Instance.SiteFile;
+            File.Move(site, site + ".away");
+            Assert.ThrowsAny<Exception>(call);
+            File.Move(site + ".away", site);
+            AssertStored(manager, cameras);
         }
 
         /// <summary>

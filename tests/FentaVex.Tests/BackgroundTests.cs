@@ -17,7 +17,7 @@ namespace FentaVex.Tests
     public class BackgroundTests
     {
         [Fact]
-        public void Alarm_bits_send_start_events_and_stop_events_when_they_clear_before_the_second_poll()
+        public void Alarm_bits_send_one_start_event_while_set_and_a_stop_event_when_they_clear()
         {
             using (TestSite site = new TestSite())
             {
@@ -29,11 +29,15 @@ namespace FentaVex.Tests
                 TestSite.OpenDetailPage(manager);
                 camera.AlarmStatus = (1L << 11) | (1L << 25);
 
-                // The first event clears the bits, before the pass polls the camera again.
-                List<Message> messages = Run(definition, 4, () => camera.AlarmStatus = 0);
+                // The bits stay set for some passes after the first event, then clear.
+                List<Message> messages = Run(definition, 4, () => ThreadPool.QueueUserWorkItem(s =>
+                {
+                    Thread.Sleep(2500);
+                    camera.AlarmStatus = 0;
+                }), () => camera.AlarmStatus = 1L << 11);
 
                 Assert.Equal(new[] { "VCA Region_Entrance_Start", "VCA Object_Left_Start", "VCA Region_Entrance_Stop", "VCA Object_Left_Stop" },
-                    messages.Take(4).Select(m => ((AnalyticsEvent)m.Data).EventHeader.Message));
+                    messages.Select(m => ((AnalyticsEvent)m.Data).EventHeader.Message));
                 List<string> known = manager.GetKnownEventTypes(CultureInfo.InvariantCulture).Select(t => t.Message).ToList();
                 string cameraFQID = TestSite.SiteCamera("Entrance").FQID.ToXmlNode().OuterXml;
                 Assert.All(messages, m =>
@@ -49,14 +53,16 @@ namespace FentaVex.Tests
         }
 
         [Fact]
-        public void Cameras_that_do_not_answer_or_are_not_on_the_site_send_nothing_and_Close_stops_the_events()
+        public void Cameras_that_do_not_answer_report_no_status_or_are_not_on_the_site_send_nothing_and_Close_stops_the_events()
         {
             using (TestSite site = new TestSite())
             {
-                string answering, silent, gone;
+                string blank, answering, silent, gone;
+                site.StartBlankCamera(out blank);
                 Camera answeringCamera = site.StartCamera("Torvonix", "admin", out answering);
                 Camera silentCamera = site.StartCamera("Torvonix", "admin", out silent);
                 Camera goneCamera = site.StartCamera("Torvonix", "admin", out gone);
+                site.AddToSite("Blank", blank);
                 site.AddToSite("Answering", answering);
                 site.AddToSite("Silent", silent);
                 site.AddToSite("Gone", gone);
@@ -66,7 +72,7 @@ namespace FentaVex.Tests
                 site.RemoveFromSite("Gone");
                 answeringCamera.AlarmStatus = goneCamera.AlarmStatus = 1L << 14;
 
-                List<Message> messages = Run(TestSite.Load(EnvironmentType.Service), 2, () => { });
+                List<Message> messages = Run(TestSite.Load(EnvironmentType.Service), 1, () => { }, () => answeringCamera.AlarmStatus = 1L << 13);
 
                 Assert.All(messages, m => Assert.Equal("Answering", ((AnalyticsEvent)m.Data).Description));
                 Assert.DoesNotContain(messages, m => m.RelatedFQID.ToXmlNode().OuterXml == goneFQID);
@@ -75,10 +81,10 @@ namespace FentaVex.Tests
 
         /// <summary>
         /// Runs the definition's background plug-in, as the event server does, until it has sent
-        /// that many events, calling onFirst on the first. After Close no more events may come,
-        /// though the cameras' bits stay set.
+        /// that many events, calling onFirst on the first. After Close, onClosed sets alarm bits, and
+        /// no more events may come.
         /// </summary>
-        private static List<Message> Run(FentaVexDefinition definition, int events, Action onFirst)
+        private static List<Message> Run(FentaVexDefinition definition, int events, Action onFirst, Action onClosed)
         {
             List<Message> messages = new List<Message>();
             object receiver = EnvironmentManager.Instance.RegisterReceiver(m =>
@@ -102,6 +108,7 @@ namespace FentaVex.Tests
             plugin.Close();
             Thread.Sleep(1500); // the pass under way ends
             int afterClose = messages.Count;
+            onClosed();
             Thread.Sleep(1500);
             EnvironmentManager.Instance.UnRegisterReceiver(receiver);
             Assert.True(afterClose >= events, "events sent: " + afterClose);

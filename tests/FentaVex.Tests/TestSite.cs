@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using CameraStub;
 using FentaVex;
@@ -22,6 +24,7 @@ namespace FentaVex.Tests
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "fentavex-" + Guid.NewGuid());
         private readonly List<Camera> _cameras = new List<Camera>();
+        private readonly List<HttpListener> _blankCameras = new List<HttpListener>();
         private readonly Dictionary<string, string> _siteCameras = new Dictionary<string, string>();
 
         public TestSite()
@@ -34,15 +37,41 @@ namespace FentaVex.Tests
 
         public Camera StartCamera(string brand, string password, out string address)
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             Camera camera = new Camera(port, brand, "admin", password);
             camera.Start();
             _cameras.Add(camera);
             address = "http://127.0.0.1:" + port + "/";
             return camera;
+        }
+
+        /// <summary>
+        /// A Torvonix camera whose alarm status has no value: it answers "alarmstatus=".
+        /// </summary>
+        public void StartBlankCamera(out string address)
+        {
+            address = "http://127.0.0.1:" + FreePort() + "/";
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(address);
+            listener.Start();
+            _blankCameras.Add(listener);
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        byte[] body = Encoding.ASCII.GetBytes(context.Request.Url.Query == "?paratest=company" ? "company=Torvonix" : "alarmstatus=");
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // stopped
+                }
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
@@ -99,7 +128,20 @@ namespace FentaVex.Tests
             {
                 camera.Stop();
             }
+            foreach (HttpListener listener in _blankCameras)
+            {
+                listener.Close();
+            }
             Directory.Delete(_directory, true);
+        }
+
+        private static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private void WriteSite()
