@@ -49,8 +49,8 @@ namespace FentaVex.Admin
         private Guid IdLine_Crossing3_Stop = new Guid("e3ec1d91-c5d8-440f-bd9b-75fd7fc5dfb7");
         private Guid IdLine_Crossing4_Start = new Guid("dd4133dd-2cbc-40ed-b9b5-7e5fffe4f9a5");
         private Guid IdLine_Crossing4_Stop = new Guid("635353b5-f225-4eba-aea3-e57eec22c110");
-        private Guid IdLoiteringt_Start = new Guid("80e51909-14ab-414f-b7b1-0544d6906763");
-        private Guid IdLoiteringt_Stop = new Guid("61628804-aa1c-4a62-9fac-d1395f85f544");
+        private Guid IdLoitering_Start = new Guid("80e51909-14ab-414f-b7b1-0544d6906763");
+        private Guid IdLoitering_Stop = new Guid("61628804-aa1c-4a62-9fac-d1395f85f544");
         private Guid IdHuman_Detection_Start = new Guid("13c33edb-db6c-4438-9926-243ef024c806");
         private Guid IdHuman_Detection_Stop = new Guid("7cb3b489-0b8f-4c6f-8943-bdadf34c8e50");
         private Guid IdPeople_Counting_Start = new Guid("615fc804-0acc-42d3-89c9-5dfb0176810b");
@@ -147,9 +147,9 @@ namespace FentaVex.Admin
                     SourceKinds = new List<Guid> {FentaVexDefinition.FentaVexKind}},
                 new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdLine_Crossing4_Stop, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Line_Crossing4_Stop",
                     SourceKinds = new List<Guid> {FentaVexDefinition.FentaVexKind}},
-                new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdLoiteringt_Start, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Loitering_Start",
+                new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdLoitering_Start, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Loitering_Start",
                     SourceKinds = new List<Guid> {FentaVexDefinition.FentaVexKind}},
-                new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdLoiteringt_Stop, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Loitering_Stop",
+                new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdLoitering_Stop, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Loitering_Stop",
                     SourceKinds = new List<Guid> {FentaVexDefinition.FentaVexKind}},
                 new VideoOS.Platform.Data.EventType {GroupID = EventGroupId, ID = IdHuman_Detection_Start, DefaultSourceKind = FentaVexDefinition.FentaVexKind, Message = "VCA Human_Detection_Start",
                     SourceKinds = new List<Guid> {FentaVexDefinition.FentaVexKind}},

@@ -145,11 +145,11 @@ namespace FentaVex.Admin
             // Disposing the previous page keeps a single browser in the panel at a time.
             while (pictureBox1.Controls.Count > 0)
                 pictureBox1.Controls[0].Dispose();
-            ChromiumWebBrowser webBrower = new ChromiumWebBrowser(IP);
-            pictureBox1.Controls.Add(webBrower);
-            webBrower.Dock = DockStyle.Fill;
+            ChromiumWebBrowser webBrowser = new ChromiumWebBrowser(IP);
+            pictureBox1.Controls.Add(webBrowser);
+            webBrowser.Dock = DockStyle.Fill;
         }
-        internal String GetIpcAlarm(String address, String usename, String password)
+        internal String GetIpcAlarm(String address, String userName, String password)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace FentaVex.Admin
                     return "";
                 // The address is joined without a separator, so it must already end with a slash.
                 HttpWebRequest httpWebRequest = WebRequest.Create(address + "vb.htm?paratest=company") as HttpWebRequest;
-                httpWebRequest.Credentials = new NetworkCredential(usename, password);
+                httpWebRequest.Credentials = new NetworkCredential(userName, password);
                 using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
                 {
                     StreamReader streamReader = new StreamReader(response.GetResponseStream());
