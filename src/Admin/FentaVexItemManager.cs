@@ -75,8 +75,8 @@ namespace FentaVex.Admin
         /// </summary>
         public override void Init()
         {
-            List<Item> l = GetItems();
-            if (l.Count == 0)
+            List<Item> items = GetItems();
+            if (items.Count == 0)
             {
                 // A fresh server ID and object ID are generated on each first run. A new item
                 // therefore never collides with an old one.
@@ -94,7 +94,7 @@ namespace FentaVex.Admin
             else
             {
                 // When several items exist, only the first is used and the rest are ignored.
-                CurrentItem = l[0];
+                CurrentItem = items[0];
             }
         }
 
@@ -210,13 +210,13 @@ namespace FentaVex.Admin
             {
                 // CurrentItem is rebuilt first, then the stored copy is deleted and saved again
                 // below. If FillContent throws, the stored copy is left as it was.
-                List<Item> l = _userControl.FillContent(CurrentItem);
-                if (l.Count > 0)
+                List<Item> cameras = _userControl.FillContent(CurrentItem);
+                if (cameras.Count > 0)
                 {
                     // Clearing is required because Properties.Add throws on a key that already
                     // exists. Any key not rewritten below is lost.
                     CurrentItem.Properties.Clear();
-                    int count = l.Count;
+                    int count = cameras.Count;
                     // Stored layout: IPCNum gives the count, followed by four keys per camera
                     // numbered 0 to count-1. For example, two cameras give IPCNum "2", then
                     // IPCAddress_0 through IPCFQID_0 and IPCAddress_1 through IPCFQID_1. Readers
@@ -227,12 +227,12 @@ namespace FentaVex.Admin
                         // Each list entry must carry Address, UserName and Password properties. A
                         // missing one makes the indexer throw KeyNotFoundException partway
                         // through, before the delete below.
-                        CurrentItem.Properties.Add("IPCAddress_" + i.ToString(), l[i].Properties["Address"]);
-                        CurrentItem.Properties.Add("IPCUserName_" + i.ToString(), l[i].Properties["UserName"]);
-                        CurrentItem.Properties.Add("IPCPassword_" + i.ToString(), l[i].Properties["Password"]);
+                        CurrentItem.Properties.Add("IPCAddress_" + i.ToString(), cameras[i].Properties["Address"]);
+                        CurrentItem.Properties.Add("IPCUserName_" + i.ToString(), cameras[i].Properties["UserName"]);
+                        CurrentItem.Properties.Add("IPCPassword_" + i.ToString(), cameras[i].Properties["Password"]);
                         // The camera FQID is kept as an XML string, so reading it back needs the
                         // XML form parsed into an FQID.
-                        CurrentItem.Properties.Add("IPCFQID_" + i.ToString(), l[i].FQID.ToXmlNode().OuterXml);
+                        CurrentItem.Properties.Add("IPCFQID_" + i.ToString(), cameras[i].FQID.ToXmlNode().OuterXml);
                     }
                 }
                 else
@@ -278,20 +278,20 @@ namespace FentaVex.Admin
             {
                 if (_userControl != null)
                 {                    
-                    List<Item> l = _userControl.UpdateItem(CurrentItem);
-                    if (l.Count > 0)
+                    List<Item> cameras = _userControl.UpdateItem(CurrentItem);
+                    if (cameras.Count > 0)
                     {
                         // Same reason as in FillUserControl: Add throws on duplicate keys, so the
                         // properties are cleared first.
                         CurrentItem.Properties.Clear();
-                        int count = l.Count;
+                        int count = cameras.Count;
                         CurrentItem.Properties.Add("IPCNum", count.ToString());
                         for (int i = 0; i < count; i++)
                         {
-                            CurrentItem.Properties.Add("IPCAddress_" + i.ToString(), l[i].Properties["Address"]);
-                            CurrentItem.Properties.Add("IPCUserName_" + i.ToString(), l[i].Properties["UserName"]);
-                            CurrentItem.Properties.Add("IPCPassword_" + i.ToString(), l[i].Properties["Password"]);
-                            CurrentItem.Properties.Add("IPCFQID_" + i.ToString(), l[i].FQID.ToXmlNode().OuterXml);
+                            CurrentItem.Properties.Add("IPCAddress_" + i.ToString(), cameras[i].Properties["Address"]);
+                            CurrentItem.Properties.Add("IPCUserName_" + i.ToString(), cameras[i].Properties["UserName"]);
+                            CurrentItem.Properties.Add("IPCPassword_" + i.ToString(), cameras[i].Properties["Password"]);
+                            CurrentItem.Properties.Add("IPCFQID_" + i.ToString(), cameras[i].FQID.ToXmlNode().OuterXml);
                         }
                     }
                     else
@@ -337,22 +337,19 @@ namespace FentaVex.Admin
         {
             // A null parent returns items at every level, filtered to the kind given in the
             // constructor.
-            List<Item> l = VideoOS.Platform.Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, null, _kind);
-            return l;
+            return VideoOS.Platform.Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, null, _kind);
         }
 
         public override List<Item> GetItems(Item parentItem)
         {
-            List<Item> l = Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, parentItem, _kind);
-            return l;
+            return Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, parentItem, _kind);
         }
 
         public override Item GetItem(FQID fqid)
         {
             // Only fqid.ObjectId is used for the lookup, so a null fqid throws
             // NullReferenceException here.
-            Item l = Configuration.Instance.GetItemConfiguration(FentaVexDefinition.FentaVexPluginId, _kind, fqid.ObjectId);
-            return l;
+            return Configuration.Instance.GetItemConfiguration(FentaVexDefinition.FentaVexPluginId, _kind, fqid.ObjectId);
         }
 
         public override OperationalState GetOperationalState(Item item)

@@ -56,28 +56,28 @@ namespace FentaVex.Admin
             List<Item> allCameras = IPCsEnable();
             List<Item> torvonixCameras = new List<Item>();
             List<String> ips = new List<string>();
-            foreach (Item first in allCameras)
+            foreach (Item camera in allCameras)
             {
                 // A request goes out for every enabled camera, even one whose address has already
                 // been seen.
-                String text = GetIpcAlarm(first.Properties["Address"], first.Properties["UserName"], first.Properties["Password"]);
-                if (!ips.Contains(first.Properties["Address"]) &&  text.Contains("=Torvonix"))
+                String text = GetIpcAlarm(camera.Properties["Address"], camera.Properties["UserName"], camera.Properties["Password"]);
+                if (!ips.Contains(camera.Properties["Address"]) &&  text.Contains("=Torvonix"))
                 {
-                    TreeNode treeNode = new TreeNode(first.Name);
-                    treeNode.ImageIndex = treeNode.SelectedImageIndex = Util.BuiltInItemToImageIndex(first);
-                    treeNode.Tag = first;
-                    if (first.HasChildren != VideoOS.Platform.HasChildren.Yes)
+                    TreeNode treeNode = new TreeNode(camera.Name);
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = Util.BuiltInItemToImageIndex(camera);
+                    treeNode.Tag = camera;
+                    if (camera.HasChildren != VideoOS.Platform.HasChildren.Yes)
                     {
                         treeNode.Nodes.Add("...");
                     }
                     //add camera
                     treeView1.Nodes.Add(treeNode);
-                    torvonixCameras.Add(first);
+                    torvonixCameras.Add(camera);
                 }
                 // Every address is recorded whether or not it matched, so only the first enabled
                 // camera at an address is checked for the brand; later cameras sharing that
                 // address are never listed.
-                ips.Add(first.Properties["Address"]);
+                ips.Add(camera.Properties["Address"]);
             }
             // The tree is rebuilt even for a null item; only the returned list depends on it.
             if (item == null)
@@ -120,20 +120,20 @@ namespace FentaVex.Admin
         internal List<Item> IPCsEnable()
         {
             List<Item> list = new List<Item>();
-            Item item = VideoOS.Platform.Configuration.Instance.GetItem(EnvironmentManager.Instance.MasterSite);
+            Item site = VideoOS.Platform.Configuration.Instance.GetItem(EnvironmentManager.Instance.MasterSite);
             // Only the children of camera-kind entries directly under the master site are
             // collected; deeper levels are not walked.
-            foreach (Item item2 in item.GetChildren())
+            foreach (Item folder in site.GetChildren())
             {
-                if (item2.FQID.Kind == Kind.Camera)
+                if (folder.FQID.Kind == Kind.Camera)
                 {
-                    foreach (Item item3 in item2.GetChildren())
+                    foreach (Item camera in folder.GetChildren())
                     {
                         // A camera with no "Enabled" property, or any value other than exactly
                         // "Yes", is skipped.
-                        if (item3.Properties.ContainsKey("Enabled") && item3.Properties["Enabled"] == "Yes")
+                        if (camera.Properties.ContainsKey("Enabled") && camera.Properties["Enabled"] == "Yes")
                         {
-                            list.Add(item3);
+                            list.Add(camera);
                         }
                     }
                 }
