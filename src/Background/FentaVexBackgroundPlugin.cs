@@ -91,10 +91,10 @@ namespace FentaVex.Background
                 // 결과를 넣기 위해 VCA Plugin Item을 수집한다.
                 // GetItemConfiguration() Method 의 두번째 파라메타에 null 을 넣으면 모든 리소스가 전체집합으로 들어간다.
                 // 따라서 아이템리스트를 쿼리할때에는 꼭 쿼리 필터링을 선언할 수 있게 해준다.
-                List<Item> IPLD = Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, null, FentaVexDefinition.FentaVexKind);
-                // IPLD.Count is evaluated before the null test, so a null list would throw before
-                // the null check is ever reached.
-                if (IPLD.Count == 0 || IPLD == null)
+                List<Item> pluginItems = Configuration.Instance.GetItemConfigurations(FentaVexDefinition.FentaVexPluginId, null, FentaVexDefinition.FentaVexKind);
+                // pluginItems.Count is evaluated before the null test, so a null list would throw
+                // before the null check is ever reached.
+                if (pluginItems.Count == 0 || pluginItems == null)
                 {
                     EnvironmentManager.Instance.Log(false, "FentaVex background thread", "VCA UserControl is none!!!", null);
                     Thread.Sleep(500);
@@ -103,13 +103,13 @@ namespace FentaVex.Background
                 {
                     // Only the first configured plug-in item is polled, and only if it has at
                     // least camera index 0 configured. Without this key the loop idles for 500 ms.
-                    if(IPLD[0].Properties.ContainsKey("IPCFQID_0") == true)
+                    if(pluginItems[0].Properties.ContainsKey("IPCFQID_0") == true)
                     {
-                        VCADetection(IPLD[0]);
+                        VCADetection(pluginItems[0]);
                     }
                     else
                         Thread.Sleep(500);
-                    IPLD.Clear();
+                    pluginItems.Clear();
                 }
             }
             EnvironmentManager.Instance.Log(false, "FentaVex background thread", "Now stopping...", null);
@@ -142,14 +142,14 @@ namespace FentaVex.Background
                 return "F";
             }
         }
-        private void VCASendMessage(string message, Item item, string customTag, string FQID)
+        private void VCASendMessage(string message, Item item, string customTag, string CameraFQID)
         {
-            // The camera item is used only for the event description. FQID must be non-null here,
-            // because new FQID(FQID) runs before the null check below.
-            Item cameraItem = Configuration.Instance.GetItem(new FQID(FQID));
-            // 디바이스 이벤트에 대한 메시지를 전달하기 위해 Type 형으로 EventHammer를 선언하여 메시지에 넣을 수 있으나 아이템으로부터 메시지가 보내지는 것 같은
+            // The camera item is used only for the event description. CameraFQID must be non-null
+            // here, because new FQID(CameraFQID) runs before the null check below.
+            Item cameraItem = Configuration.Instance.GetItem(new FQID(CameraFQID));
+            // 디바이스 이벤트에 대한 메시지를 전달하기 위해 Type 형으로 EventHeader를 선언하여 메시지에 넣을 수 있으나 아이템으로부터 메시지가 보내지는 것 같은
             // 착각을 일으킬수 있다.
-            // 따라서 Item 또는 디바이스 Base Type 형으로 EventHammer를 선언하여 메시지에 넣어서 전송한다.
+            // 따라서 Item 또는 디바이스 Base Type 형으로 EventHeader를 선언하여 메시지에 넣어서 전송한다.
             // 귀찮아서 Class와 Type에 "Operational"과 "Power" 같은 것들을 넣어놨지만 전혀 관계가 없다.(하지만 안에 넣어은 Value와 읽는 방식이 같아야 한다.)
             EventHeader eventHeader = new EventHeader
             {
@@ -171,12 +171,12 @@ namespace FentaVex.Background
                 EventHeader = eventHeader,
                 Description = cameraItem.Name
             };
-            if (FQID != null)
+            if (CameraFQID != null)
             {
                 analyticsEvent.ReferenceList = new ReferenceList();
                 analyticsEvent.ReferenceList.Add(new Reference
                 {
-                    FQID = new FQID(FQID)
+                    FQID = new FQID(CameraFQID)
                 });
             }
             // RelatedFQID and the reference both point at the camera, while the event source is
@@ -184,7 +184,7 @@ namespace FentaVex.Background
             EnvironmentManager.Instance.SendMessage(new Message(MessageId.Server.NewEventCommand)
             {
                 Data = analyticsEvent,
-                RelatedFQID = new FQID(FQID)
+                RelatedFQID = new FQID(CameraFQID)
             });
         }
 
@@ -211,7 +211,7 @@ namespace FentaVex.Background
                 IPCPassword[i] = VCAPlugin.Properties["IPCPassword_" + i];
                 IPCFQID[i] = VCAPlugin.Properties["IPCFQID_" + i];
                 string reVCA_Info = GetIpcAlarm(IPCAddress[i] + "vb.htm?getalarmstatus", IPCUserName[i], IPCPassword[i]);
-                string getVCAStatus = "";
+                string hexStatus = "";
                 if (reVCA_Info == "F")
                 {
                     EnvironmentManager.Instance.Log(false, "FentaVex background thread", "Connection lost to camera... IP = " + VCAPlugin.Properties["IPCAddress_" + i], null);
@@ -230,15 +230,15 @@ namespace FentaVex.Background
                         // 48..57 are the character codes for '0'..'9' and 97..102 are 'a'..'f'.
                         // Uppercase hex digits are dropped, so a camera that answers in uppercase
                         // yields a different number.
-                        if (Convert.ToInt32(ch) >= 48 && Convert.ToInt32(ch) <= 57 || ch >= 97 && ch <= 102)
+                        if (ch >= 48 && ch <= 57 || ch >= 97 && ch <= 102)
                         {
-                            getVCAStatus += ch;
+                            hexStatus += ch;
                         }
                     }
                     // Only the characters 0-9 and lowercase a-f are kept, so "alarmstatus=0x1A00"
                     // with a lowercase x keeps "01a00" and parses as 0x1a00 = 6656. If nothing
                     // survives the filter, the status counts as no alarms (0).
-                    AlarmN[i] = getVCAStatus == "" ? 0 : Convert.ToInt64(getVCAStatus, 16);
+                    AlarmN[i] = hexStatus == "" ? 0 : Convert.ToInt64(hexStatus, 16);
                 }
             }
             
@@ -269,7 +269,7 @@ namespace FentaVex.Background
             for (int i = 0; i < IPCNum && VCAPlugin.Properties.ContainsKey("IPCAddress_"+i) == true; i++)
             {
                 string reVCA_Info = GetIpcAlarm(IPCAddress[i] + "vb.htm?getalarmstatus", IPCUserName[i], IPCPassword[i]);
-                string getVCAStatus = "";
+                string hexStatus = "";
                 if (reVCA_Info == "F")
                 {
                     EnvironmentManager.Instance.Log(false, "FentaVex background thread", "Connection lost to camera... IP = " + VCAPlugin.Properties["IPCAddress_" + i], null);
@@ -283,12 +283,12 @@ namespace FentaVex.Background
 
                     foreach (char ch in reVCA_Info)
                     {
-                        if (Convert.ToInt32(ch) >= 48 && Convert.ToInt32(ch) <= 57 || ch >= 97 && ch <= 102)
+                        if (ch >= 48 && ch <= 57 || ch >= 97 && ch <= 102)
                         {
-                            getVCAStatus += ch;
+                            hexStatus += ch;
                         }
                     }
-                    AlarmN[i] = getVCAStatus == "" ? 0 : Convert.ToInt64(getVCAStatus, 16);
+                    AlarmN[i] = hexStatus == "" ? 0 : Convert.ToInt64(hexStatus, 16);
                 }
                 if (AllCameraFQIDList.Contains(IPCFQID[i]) == true)   // Camera List 에 있으면 실행
                 {
@@ -562,20 +562,20 @@ namespace FentaVex.Background
         /// </summary>
         private List<string> AllCameraFQID()
         {
-            List<string> LANIPCAddressArray = new List<string>();
-            // mg.GetChildren()으로 poser를 찾고(recording server) 해당하는 poser에 cameraitem을 넣는다.
-            foreach (Item mg in Configuration.Instance.GetItem(EnvironmentManager.Instance.MasterSite).GetChildren())
+            List<string> cameraFQIDs = new List<string>();
+            // server.GetChildren()으로 server를 찾고(recording server) 해당하는 server에 cameraitem을 넣는다.
+            foreach (Item server in Configuration.Instance.GetItem(EnvironmentManager.Instance.MasterSite).GetChildren())
             {
-                if (mg.FQID.Kind == Kind.Server)
+                if (server.FQID.Kind == Kind.Server)
                 {
-                    foreach (Item c in mg.GetChildren())
+                    foreach (Item camera in server.GetChildren())
                     {
-                        if (c.FQID.Kind == Kind.Camera)
-                            LANIPCAddressArray.Add(c.FQID.ToXmlNode().OuterXml);
+                        if (camera.FQID.Kind == Kind.Camera)
+                            cameraFQIDs.Add(camera.FQID.ToXmlNode().OuterXml);
                     }
                 }
             }
-            return LANIPCAddressArray;
+            return cameraFQIDs;
         }
     }
 }
